@@ -64,7 +64,7 @@ public class ControleExtTests
   [InlineData("1", "10012014", true)]
   [InlineData("3", "10012014", false)]
   [InlineData("1", "10042014", false)]
-  [InlineData("1", "05012014", false)]
+  [InlineData("1", "09012014", false)]
   public void CtlRPS_NommeLaLigneFautive(string sexe, string fin, bool ok)
   {
     ControlExt c = Init(L(Rps("S1"), Rps("S2", fin, sexe)));
