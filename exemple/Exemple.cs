@@ -9,7 +9,7 @@ public static class Exemple
 {
   public static void Main(string[] a)
   {
-    Func<string, string> f = nom => File.Exists(Path.Combine(a[0], nom + ".txt")) ? Path.Combine(a[0], nom + ".txt") : null;
+    Func<string, string> f = nom => Path.Combine(a[0], nom + ".txt");
     ControlExt c = new ControlExt { FicRPS = f("RPS"), FicRPA = f("RAA"), FicVidHosp = f("VID-HOSP"), FicHospPmsi = f("HOSP-PMSI"), FicRSF = f("RSF"), FicHospFact = f("HOSP-FACT"), Annee = a[1], Trimestre = a[2], Mois = a[3] };
     bool ok = c.InitialiserMoteur(), n = string.CompareOrdinal(a[1], "2014") >= 0;
     Console.WriteLine("InitialiserMoteur : " + ok);

@@ -105,6 +105,7 @@ public class ControleExtTests
     Assert.Single(Sortie("HOSP-FACT.txt"));
     Assert.Equal(new[] { "PJ   000020000000000130", "SEA  000005000000000050" }, Sortie("LETCLE.txt"));
     Assert.Equal(new[] { "0", "1" }, Sortie("CTLF.txt").Select(l => l.Substring(40)));
+    Assert.False(Init(Rps("S1"), rsf: L(rsf[0], rsf[4])).LancerCtlRSF());
     rsf[0] = Rsf("S1", 151);
     Assert.False(Init(Rps("S1"), rsf: L(rsf)).LancerCtlRSF());
     Assert.StartsWith("Ligne 1 :", Sortie("ERREURS_RSF.txt").Single());

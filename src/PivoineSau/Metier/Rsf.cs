@@ -23,11 +23,11 @@ namespace Quatevia.Pmsi.PivoineOQN.Metier
     {
       return Moteur.Controler(Moteur.FicRSF, null, (t, i) =>
       {
-        string a = t.Take(i).LastOrDefault(l => l[0] == 'A');
+        int a = Array.FindLastIndex(t, i, l => l.StartsWith("A"));
         return !t[i].StartsWith("A") && !t[i].StartsWith("B") ? "type d'enregistrement incorrect"
           : t[i].Length != (t[i][0] == 'A' ? 40 : longueurB) ? "longueur " + t[i].Length + " incorrecte pour le type " + t[i][0]
           : t[i].Substring(1, 9) != t[0].Substring(1, 9) ? "FINESS différent de la première ligne"
-          : t[i][0] == 'B' && a?.Substring(10, 20) != t[i].Substring(10, 20) ? "prestation sans sa facture" : null;
+          : t[i][0] == 'B' && (a < 0 || t[a].Substring(10, 20) != t[i].Substring(10, 20)) ? "prestation sans sa facture" : null;
       });
     }
   }
