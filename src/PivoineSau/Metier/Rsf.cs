@@ -41,7 +41,7 @@ namespace Quatevia.Pmsi.PivoineOQN.Metier
     {
       return Moteur.Controler(Moteur.FicRSF, "ERREURS_RSF.txt", (t, i) =>
       {
-        long somme = t.Skip(i + 1).TakeWhile(b => b[0] == 'B').Sum(b => Moteur.Nombre(b.Substring(30, 10), out long q) ? q : 0);
+        long somme = t[i][0] != 'A' ? 0 : t.Skip(i + 1).TakeWhile(b => b[0] == 'B').Sum(b => Moteur.Nombre(b.Substring(30, 10), out long q) ? q : 0);
         return !Moteur.Nombre(t[i].Substring(30, 10), out long m) ? "montant non numérique"
           : t[i][0] == 'A' ? (somme != m ? "montant différent de la somme des prestations (" + somme + ")" : null)
           : !Moteur.Date(t[i].Substring(40, 8), out DateTime d) || !Moteur.DansPeriode(d) ? "date de début invalide ou hors période"
