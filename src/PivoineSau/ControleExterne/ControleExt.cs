@@ -436,7 +436,7 @@ namespace Quatevia.Pmsi.Pivoine.ControleExterne
             return false;
           }
         }
-        if (!LetClePsy.goLeclcpsy())
+        if (!LetClePsy.CreerLETCLE())
         {
           return false;
         }

@@ -74,7 +74,7 @@ namespace Quatevia.Pmsi.PivoineOQN.Metier
   /// </summary>
   public static class LetClePsy
   {
-    public static bool goLeclcpsy()
+    public static bool CreerLETCLE()
     {
       Moteur.Ecrire("LETCLE.txt", Moteur.Lire(Moteur.FicRSF).Where(l => l[0] == 'B').GroupBy(l => l.Substring(48, 5)).OrderBy(g => g.Key)
         .Select(g => g.Key + g.Sum(l => long.Parse(l.Substring(53, 3))).ToString("D6") + g.Sum(l => long.Parse(l.Substring(30, 10))).ToString("D12")));
