@@ -21,7 +21,7 @@ namespace Quatevia.Pmsi.PivoineOQN.Metier
       foreach (string v in Moteur.Lire(Moteur.FicVidHosp))
       {
         string l = v.PadRight(42), nir = l.Substring(20, 13), naissance = l.Substring(33, 8);
-        string codes = (nir.Any(char.IsWhiteSpace) ? "1" : "0") + (Moteur.Date(naissance, out DateTime d) ? "0" : "1") + (l[41] == '1' || l[41] == '2' ? "0" : "1");
+        string codes = (nir.Any(char.IsWhiteSpace) ? "1" : "0") + (Moteur.Date(naissance, out _) ? "0" : "1") + (l[41] == '1' || l[41] == '2' ? "0" : "1");
         Moteur.Chainage[l.Substring(0, 20).Trim()] = codes + (codes == "000" ? VirtualFoin.Foin.Occulter(nir + naissance + l[41]) : new string('x', 17));
       }
       return true;

@@ -21,7 +21,7 @@ namespace Quatevia.Pmsi.PivoineOQN.Metier
     public static bool VerifFormat()
     {
       return Moteur.Controler(Moteur.FicRPS, "ERREURS_RPS.txt", (t, i) =>
-        !Moteur.Date(t[i].Substring(29, 8), out DateTime n) || !Moteur.Date(t[i].Substring(37, 8), out DateTime d) || !Moteur.Date(t[i].Substring(45, 8), out DateTime f) ? "date invalide"
+        !Moteur.Date(t[i].Substring(29, 8), out _) || !Moteur.Date(t[i].Substring(37, 8), out DateTime d) || !Moteur.Date(t[i].Substring(45, 8), out DateTime f) ? "date invalide"
         : d > f ? "début de séquence après la fin"
         : !Moteur.DansPeriode(f) ? "fin de séquence hors période"
         : t[i][53] != '1' && t[i][53] != '2' ? "sexe incorrect"
@@ -66,7 +66,7 @@ namespace Quatevia.Pmsi.PivoineOQN.Metier
     public static bool VerifFormat()
     {
       return Moteur.Controler(Moteur.FicRPA, "ERREURS_RAA.txt", (t, i) =>
-        !Moteur.Date(t[i].Substring(29, 8), out DateTime n) || !Moteur.Date(t[i].Substring(37, 8), out DateTime a) ? "date invalide"
+        !Moteur.Date(t[i].Substring(29, 8), out _) || !Moteur.Date(t[i].Substring(37, 8), out DateTime a) ? "date invalide"
         : !Moteur.DansPeriode(a) ? "acte hors période"
         : t[i][45] != '1' && t[i][45] != '2' ? "sexe incorrect"
         : t[i].Substring(48, 6).Trim() == "" ? "diagnostic principal absent" : null);
