@@ -7,13 +7,13 @@ using Quatevia.Pmsi.Pivoine.ControleExterne;
 /// </summary>
 public static class Exemple
 {
-  public static void Main(string[] a)
+  public static void Main(string[] args)
   {
-    Func<string, string> f = nom => Path.Combine(a[0], nom + ".txt");
-    ControlExt c = new ControlExt { FicRPS = f("RPS"), FicRPA = f("RAA"), FicVidHosp = f("VID-HOSP"), FicHospPmsi = f("HOSP-PMSI"), FicRSF = f("RSF"), FicHospFact = f("HOSP-FACT"), Annee = a[1], Trimestre = a[2], Mois = a[3] };
-    bool ok = c.InitialiserMoteur(), n = string.CompareOrdinal(a[1], "2014") >= 0;
+    Func<string, string> fichier = nom => Path.Combine(args[0], nom + ".txt");
+    ControlExt c = new ControlExt { FicRPS = fichier("RPS"), FicRPA = fichier("RAA"), FicVidHosp = fichier("VID-HOSP"), FicHospPmsi = fichier("HOSP-PMSI"), FicRSF = fichier("RSF"), FicHospFact = fichier("HOSP-FACT"), Annee = args[1], Trimestre = args[2], Mois = args[3] };
+    bool ok = c.InitialiserMoteur(), format2014 = string.CompareOrdinal(args[1], "2014") >= 0;
     Console.WriteLine("InitialiserMoteur : " + ok);
-    Func<bool>[] etapes = { n ? c.LancerCtlRPS2014 : (Func<bool>)c.LancerCtlRPS, n ? c.LancerCtlRPSA2014 : (Func<bool>)c.LancerCtlRPSA, n ? c.LancerCtlRSF2014 : (Func<bool>)c.LancerCtlRSF, c.LancerHOSPFACT, c.LancerCtlRSFA, c.LancerRPA, c.LancerChainage };
+    Func<bool>[] etapes = { format2014 ? c.LancerCtlRPS2014 : (Func<bool>)c.LancerCtlRPS, format2014 ? c.LancerCtlRPSA2014 : (Func<bool>)c.LancerCtlRPSA, format2014 ? c.LancerCtlRSF2014 : (Func<bool>)c.LancerCtlRSF, c.LancerHOSPFACT, c.LancerCtlRSFA, c.LancerRPA, c.LancerChainage };
     foreach (Func<bool> e in ok ? etapes : new Func<bool>[0])
     {
       Console.WriteLine(e.Method.Name + " : " + e());

@@ -111,7 +111,6 @@ public class ControleExtTests
     Assert.StartsWith("Ligne 1 :", Sortie("ERREURS_RSF.txt").Single());
   }
 
-
   [Fact]
   public void LancerHOSPFACT_ChargeOuRefuseLigneCourte()
   {
